@@ -73,4 +73,11 @@ public class RuleTests {
             Assert.Equal(axis, drag.normalized);
         }
     }
+
+    [Fact]
+    public void LineMeetsPlaneAtTheSamePointWhateverTheDirectionLength() {
+        Assert.True(MathUtil.GetIntersectWithLineAndPlane(Vector3.zero, 2 * Vector3.forward, Vector3.forward, 4 * Vector3.forward, out Vector3 point));
+        Assert.Equal(4 * Vector3.forward, point);
+        Assert.False(MathUtil.GetIntersectWithLineAndPlane(Vector3.zero, Vector3.right, Vector3.forward, 4 * Vector3.forward, out point));
+    }
 }

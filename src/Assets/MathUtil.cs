@@ -42,7 +42,7 @@ public class MathUtil {
             return false;
         } else {
             float d = Vector3.Dot(planePoint - point, planeNormal) / Vector3.Dot(direct.normalized, planeNormal);
-            ret = point + d * direct;
+            ret = point + d * direct.normalized;
             return true;
         }
     }
