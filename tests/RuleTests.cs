@@ -63,6 +63,17 @@ public class RuleTests {
     }
 
     [Fact]
+    public void ShowAgainGivesCollidersOnlyToTheNewCells() {
+        Game.Load(Game.Puzzle());
+        Block[] blocks = GameScene.blocks;
+        blocks[1].spaces = new HashSet<Vector3Int> { new Vector3Int(10, 10, 12), new Vector3Int(10, 10, 13) }; // 新谜题给了别的格子
+        GameScene.blockGenerator.Show();
+        Assert.All(blocks.Skip(1), b => Assert.Equal(b.spaces.Count, b.gameObject.GetComponents<BoxCollider>().Length));
+        Vector2 oldCell = GameScene.camera.WorldToScreenPoint(new Vector3(10.2f, 10.45f, 9.8f));
+        Assert.False(Physics.Raycast(GameScene.camera.ScreenPointToRay(oldCell)));
+    }
+
+    [Fact]
     public void ScreenDragPicksTheNearestWorldAxisWithItsSign() {
         Game.Load();
         Vector3 origin = new Vector3(10, 10, 10);

@@ -1027,6 +1027,10 @@ public class BlockGenerator : MonoBehaviour
 
             if (n != 0)
             {
+                foreach (BoxCollider old in block.gameObject.GetComponents<BoxCollider>())
+                {
+                    Destroy(old);
+                }
                 foreach (Vector3Int space in block.spaces)
                 {
                     BoxCollider boxCollider = block.gameObject.AddComponent<BoxCollider>();

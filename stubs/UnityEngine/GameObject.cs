@@ -1,6 +1,7 @@
 // Unity 引擎的替身：游戏对象、组件与变换
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
@@ -37,9 +38,18 @@ namespace UnityEngine {
             }
             return default(T);
         }
+
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
     }
 
-    public class Component {
+    public class Object {
+        // 组件立即从其对象上移除
+        public static void Destroy(Object obj) {
+            if (obj is Component component) component.gameObject.components.Remove(component);
+        }
+    }
+
+    public class Component : Object {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
 
