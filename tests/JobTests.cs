@@ -1,5 +1,6 @@
 // 每个功能一个短测试，按示例场景把游戏的类连起来运行
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -137,5 +138,15 @@ public class JobTests {
         Assert.Same(GameScene.swiMaterial.FadeMaterial, frame.material);
         GameScene.swiMaterial.Switch();
         Assert.Same(GameScene.swiMaterial.DefaultMaterial, frame.material);
+    }
+
+    [Fact]
+    public void VideoAdIsShownThenDisposedAndLetGo() {
+        Game.Load();
+        GameScene.ad.LoadFullScreenVideoAd();
+        FenvaDex.Union.FullScreenVideoAd served = FenvaDex.Union.AdNative.served.Last();
+        Assert.True(served.isShown);
+        Assert.True(served.isDisposed);
+        Assert.Null(typeof(Ad).GetField("fullScreenVideoAd", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameScene.ad));
     }
 }

@@ -16,6 +16,7 @@ namespace FenvaDex.Union {
 
     public sealed class FullScreenVideoAd {
         private IFullScreenVideoAdInteractionListener interactionListener;
+        public bool isShown { get; private set; }
         public bool isDisposed { get; private set; }
 
         public Dictionary<string, object> GetMediaExtraInfo() => new Dictionary<string, object>();
@@ -27,6 +28,7 @@ namespace FenvaDex.Union {
             interactionListener.OnAdShow();
             interactionListener.OnVideoComplete();
             interactionListener.OnAdClose();
+            isShown = true;
         }
 
         public void Dispose() { isDisposed = true; }

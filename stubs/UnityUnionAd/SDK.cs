@@ -1,4 +1,6 @@
 // 广告 SDK（FenvaDex.Union）的替身：没有广告网络，每次加载立即给出空白的占位广告
+using System.Collections.Generic;
+
 namespace FenvaDex.Union {
     public static class SDK {
         public static AdNative CreateAdNative() => new AdNative();
@@ -17,12 +19,15 @@ namespace FenvaDex.Union {
     }
 
     public sealed class AdNative {
+        public static readonly List<FullScreenVideoAd> served = new List<FullScreenVideoAd>(); // 给出过的全屏视频广告
+
         public void LoadSplashAd(AdSlot adSlot, ISplashAdListener listener, int timeOut) {
             listener.OnSplashAdLoad(new BUSplashAd());
         }
 
         public void LoadFullScreenVideoAd(AdSlot adSlot, IFullScreenVideoAdListener listener) {
             FullScreenVideoAd ad = new FullScreenVideoAd();
+            served.Add(ad);
             listener.OnFullScreenVideoAdLoad(ad);
             listener.OnFullScreenVideoCached(ad);
         }
