@@ -1,6 +1,9 @@
 // 每个功能一个短测试，按示例场景把游戏的类连起来运行
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -18,10 +21,12 @@ public class JobTests {
         Game.Load();
         BlockGenerator blockGenerator = GameScene.blockGenerator;
         blockGenerator.Generate();
-        Thread first = blockGenerator.thread;
-        Thread.Sleep(100);
-        blockGenerator.Generate(); // 再按一次：中止前一个线程，重新开始
-        Assert.True(first.Join(10000));
+        for (int i = 0; i < 5; i++) {
+            Thread previous = blockGenerator.thread;
+            Thread.Sleep(100);
+            blockGenerator.Generate(); // 再按：中止前一个线程，重新开始
+            Assert.False(previous.IsAlive); // 前一个线程已结束，不再改方块
+        }
         while (GameScene.randomText.activeInHierarchy) {
             Thread.Sleep(20);
             Game.Frame();
@@ -102,6 +107,18 @@ public class JobTests {
         Assert.False(GameScene.blocks[9].gameObject.activeInHierarchy);
         Assert.Equal(1, GameScene.blockGenerator.answerStep);
         Assert.Same(GameScene.swiMaterial.FadeMaterial, GameScene.blocks[0].GetComponent<Renderer>().material);
+
+        // 存档被换成别的类型：不还原它
+        using (FileStream file = File.Create(Archive.filePath))
+            new BinaryFormatter().Serialize(file, new Foreign());
+        Assert.Throws<SerializationException>(() => Archive.Load());
+        Assert.False(Foreign.restored);
+    }
+
+    [System.Serializable]
+    class Foreign : IDeserializationCallback {
+        public static bool restored;
+        public void OnDeserialization(object sender) { restored = true; }
     }
 
     [Fact]

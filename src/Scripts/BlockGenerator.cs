@@ -74,15 +74,16 @@ public class BlockGenerator : MonoBehaviour
 
     public void Generate()
     {
+        if (thread != null && thread.IsAlive)
+        {
+            thread.Abort();
+            thread.Join(); // 等前一个线程结束，再重置和开始新的
+        }
         randomText.SetActive(true);
         gameController.explainText.SetActive(false);
         gameController.Reset();
         isGenerated = false;
         isGenerating = true;
-        if (thread != null && thread.ThreadState == ThreadState.Running)
-        {
-            thread.Abort();
-        }
         thread = new Thread(AsyncGenerate);
         thread.Start();
     }

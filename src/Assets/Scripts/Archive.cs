@@ -1,5 +1,6 @@
 using System.IO;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -53,6 +54,25 @@ public class Archive {
         }
     }
 
+    // 存档放在公共目录，可能被换掉：只还原存档里本有的类型
+    class ArchiveBinder : SerializationBinder
+    {
+        static readonly System.Type[] types =
+        {
+            typeof(Archive), typeof(Vector3IntSerializer), typeof(HashSet<Vector3IntSerializer>),
+            EqualityComparer<Vector3IntSerializer>.Default.GetType(),
+        };
+
+        public override System.Type BindToType(string assemblyName, string typeName)
+        {
+            foreach (System.Type type in types)
+            {
+                if (type.FullName == typeName) return type;
+            }
+            throw new SerializationException("archive holds an unexpected type: " + typeName);
+        }
+    }
+
     public bool type;
 
     public int answerStep;
@@ -88,6 +108,7 @@ public class Archive {
         if (File.Exists(filePath))
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new ArchiveBinder();
             FileStream file = File.Open(filePath, FileMode.Open);
             Archive archive = (Archive)bf.Deserialize(file);
             file.Close();

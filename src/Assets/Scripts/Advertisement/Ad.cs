@@ -85,7 +85,7 @@ public class Ad : MonoBehaviour
                 object[] array = new object[2];
                 array[0] = activity;
                 array[1] = bUSplashAd.getCurrentSplshAd();
-                string methodSignature = "(Landroid.content.Context;Lcom.fenvadex.sdk.openadsdk.TTSplashAd;)V";
+                string methodSignature = "(Landroid/content/Context;Lcom/fenvadex/sdk/openadsdk/TTSplashAd;)V";
                 CallJavaMethod(splashAdManager, "showSplashAd", methodSignature, array);
             }
             ad.startMask.SetActive(false);
