@@ -91,7 +91,7 @@ public class BlockGenerator : MonoBehaviour
     public void AsyncGenerate()
     {
         bool onlyOne = true;
-        int couter = 0;
+        int failCount = 0;
         do
         {
             GenerateInit();
@@ -121,7 +121,7 @@ public class BlockGenerator : MonoBehaviour
                     else
                     {
                         blockAdd.spaces.Remove(spaceAdd);
-                        if (couter++ >= 10)
+                        if (failCount++ >= 10)
                         {
                             break;
                         }
@@ -158,7 +158,7 @@ public class BlockGenerator : MonoBehaviour
             HashSet<int> spaceHashs = new HashSet<int>();
             foreach (Vector3Int space in blocks[i].spaces)
             {
-                spaceHashs.Add((MathUtil.Vector3IntToHashCode(space)));
+                spaceHashs.Add(MathUtil.Vector3IntToHashCode(space));
             }
             datas[i] = BlockData.Create(
                 blocks[i].isFixed, MathUtil.Vector3IntToHashCode(blocks[i].position), spaceHashs, blocks[i].axleDir);
@@ -715,23 +715,23 @@ public class BlockGenerator : MonoBehaviour
 
         for (int i = Common.BLOCK_NUM - 1; i > 0; i--)
         {
-            Vector3Int startSpaces = this.startSpaces[i][RandomUtil.RandomInt(this.startSpaces[i].Length)];
-            RandomBlock(blocks[i], startSpaces, randomRangeMin[i], randomRangeMax[i]);
+            Vector3Int startSpace = startSpaces[i][RandomUtil.RandomInt(startSpaces[i].Length)];
+            RandomBlock(blocks[i], startSpace, randomRangeMin[i], randomRangeMax[i]);
         }
     }
 
-    public void RandomBlock(Block block, Vector3Int currentSpacs, Vector3Int min, Vector3Int max)
+    public void RandomBlock(Block block, Vector3Int currentSpace, Vector3Int min, Vector3Int max)
     {
         while (true)
         {
             Vector3Int dir = RandomDir(block);
-            Vector3Int s = currentSpacs + dir;
+            Vector3Int s = currentSpace + dir;
             if (MathUtil.CheckRangeIncludeBoundary(s, min, max))
             {
                 if (SpaceIsEmpty(s) || block.spaces.Contains(s))
                 {
                     block.spaces.Add(s);
-                    currentSpacs += dir;
+                    currentSpace += dir;
                 }
             }
             else
@@ -755,8 +755,7 @@ public class BlockGenerator : MonoBehaviour
     void RandomAdd()
     {
         Vector3Int dir;
-        int random0 = RandomUtil.RandomInt(6);
-        switch (random0)
+        switch (RandomUtil.RandomInt(6))
         {
             case 0:
                 dir = Vector3Int.forward;
@@ -778,14 +777,14 @@ public class BlockGenerator : MonoBehaviour
                 break;
         }
 
-        int random3 = RandomUtil.RandomInt(Common.BLOCK_NUM - 1) + 1;
-        Block block = blocks[random3];
+        int blockIndex = RandomUtil.RandomInt(Common.BLOCK_NUM - 1) + 1;
+        Block block = blocks[blockIndex];
         Vector3Int currentP = Vector3Int.zero;
 
-        int random = RandomUtil.RandomInt(block.spaces.Count);
+        int spaceIndex = RandomUtil.RandomInt(block.spaces.Count);
         foreach (Vector3Int space in block.spaces)
         {
-            if (random-- == 0)
+            if (spaceIndex-- == 0)
             {
                 currentP = space;
                 break;
@@ -793,11 +792,10 @@ public class BlockGenerator : MonoBehaviour
         }
 
         Vector3Int space2 = currentP + RandomDir(block);
-        while (!MathUtil.CheckRangeIncludeBoundary(space2, randomRangeMin2[random3], randomRangeMax2[random3]) ||
+        while (!MathUtil.CheckRangeIncludeBoundary(space2, randomRangeMin2[blockIndex], randomRangeMax2[blockIndex]) ||
             !SpaceIsEmpty(space2))
         {
-            random0 = RandomUtil.RandomInt(6);
-            switch (random0)
+            switch (RandomUtil.RandomInt(6))
             {
                 case 0:
                     dir = Vector3Int.forward;
@@ -818,14 +816,14 @@ public class BlockGenerator : MonoBehaviour
                     dir = Vector3Int.down;
                     break;
             }
-            random3 = RandomUtil.RandomInt(Common.BLOCK_NUM - 1) + 1;
-            block = blocks[random3];
+            blockIndex = RandomUtil.RandomInt(Common.BLOCK_NUM - 1) + 1;
+            block = blocks[blockIndex];
             currentP = Vector3Int.zero;
 
-            random = RandomUtil.RandomInt(block.spaces.Count);
+            spaceIndex = RandomUtil.RandomInt(block.spaces.Count);
             foreach (Vector3Int space in block.spaces)
             {
-                if (random-- == 0)
+                if (spaceIndex-- == 0)
                 {
                     currentP = space;
                     break;
