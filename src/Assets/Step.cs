@@ -20,7 +20,7 @@ public class Step {
         for (int i = 1; i < Common.BLOCK_NUM; i++) {
             hashCode <<= 15;
             if (blocks[i].fx != 0) {
-                hashCode += (BigInteger)blocks[i].position;
+                hashCode += blocks[i].position;
                 fx += blocks[i].fx;
             }
         }

@@ -33,19 +33,19 @@ public class BlockData
         switch (axleDir)
         {
             case Common.Axle.X:
-                int p = position & Common.AXLE_BIT_X;
+                int px = position & Common.AXLE_BIT_X;
                 // 碰撞的边界判断
-                fx = Math.Min(p - Common.MIN_BOUNDARY_X, Common.MAX_BOUNDARY_X - p) >> 10;
+                fx = Math.Min(px - Common.MIN_BOUNDARY_X, Common.MAX_BOUNDARY_X - px) >> 10;
                 break;
             case Common.Axle.Y:
-                int pp = position & Common.AXLE_BIT_Y;
+                int py = position & Common.AXLE_BIT_Y;
                 // 碰撞的边界判断
-                fx = Math.Min(pp - Common.MIN_BOUNDARY_Y, Common.MAX_BOUNDARY_Y - pp) >> 5;
+                fx = Math.Min(py - Common.MIN_BOUNDARY_Y, Common.MAX_BOUNDARY_Y - py) >> 5;
                 break;
             case Common.Axle.Z:
-                int ppp = position & Common.AXLE_BIT_Z;
+                int pz = position & Common.AXLE_BIT_Z;
                 // 碰撞的边界判断
-                fx = Math.Min(ppp - Common.MIN_BOUNDARY_Z, Common.MAX_BOUNDARY_Z - ppp);
+                fx = Math.Min(pz - Common.MIN_BOUNDARY_Z, Common.MAX_BOUNDARY_Z - pz);
                 break;
             default:
                 fx = -1;
