@@ -24,5 +24,5 @@ public class Common {
     public static int MAX_BOUNDARY_Z = 14 << 0; // Z轴最大边界
 
 
-    public static int[] MOVE_DIRS = { 1 << 10, (1 << 10) * -1, 1, -1, 1 << 5, (1 << 5) * -1 }; // 移动方向数组
+    public static int[] MOVE_DIRS = { (int)MoveDir.PosX, (int)MoveDir.NegX, (int)MoveDir.PosZ, (int)MoveDir.NegZ, (int)MoveDir.PosY, (int)MoveDir.NegY }; // 移动方向数组
 }
