@@ -25,19 +25,19 @@ public class Ad : MonoBehaviour
     private AndroidJavaObject activity;
     private AndroidJavaObject mSplashAdManager;
 
-    private FenvaDex.Union.AdNative adNative;
+    private AdNative adNative;
 
     private FullScreenVideoAd fullScreenVideoAd;
 
-    private FenvaDex.Union.AdNative AdNative
+    private AdNative AdNative
     {
         get
         {
             if (this.adNative == null)
             {
-                this.adNative = FenvaDex.Union.SDK.CreateAdNative();
+                this.adNative = SDK.CreateAdNative();
             }
-            FenvaDex.Union.SDK.RequestPermissionIfNecessary();
+            SDK.RequestPermissionIfNecessary();
             return this.adNative;
         }
     }
@@ -72,21 +72,19 @@ public class Ad : MonoBehaviour
             ad.startMask.SetActive(false);
         }
 
-        public void OnSplashAdLoad(BUSplashAd bUSplashAd)
+        public void OnSplashAdLoad(BUSplashAd splashAd)
         {
-            ad.splashAd = bUSplashAd;
-            bUSplashAd.SetSplashInteractionListener(new SplashAdInteractionListener(ad, activity, splashAdManager));
-            if (bUSplashAd.GetInteractionType() == INTERACTION_TYPE_DOWNLOAD)
+            ad.splashAd = splashAd;
+            splashAd.SetSplashInteractionListener(new SplashAdInteractionListener(ad, activity, splashAdManager));
+            if (splashAd.GetInteractionType() == INTERACTION_TYPE_DOWNLOAD)
             {
-                bUSplashAd.SetDownloadListener(new AppDownloadListener(ad));
+                splashAd.SetDownloadListener(new AppDownloadListener(ad));
             }
-            if (bUSplashAd != null && splashAdManager != null && activity != null)
+            if (splashAd != null && splashAdManager != null && activity != null)
             {
-                object[] array = new object[2];
-                array[0] = activity;
-                array[1] = bUSplashAd.getCurrentSplshAd();
+                object[] args = { activity, splashAd.getCurrentSplshAd() };
                 string methodSignature = "(Landroid/content/Context;Lcom/fenvadex/sdk/openadsdk/TTSplashAd;)V";
-                CallJavaMethod(splashAdManager, "showSplashAd", methodSignature, array);
+                CallJavaMethod(splashAdManager, "showSplashAd", methodSignature, args);
             }
             ad.startMask.SetActive(false);
         }
@@ -114,7 +112,7 @@ public class Ad : MonoBehaviour
                 this.splashAdManager = splashAdManager;
             }
 
-            private void DestorySplash()
+            private void DestroySplash()
             {
                 if (splashAdManager != null && activity != null)
                 {
@@ -127,24 +125,24 @@ public class Ad : MonoBehaviour
             {
                 if (type != INTERACTION_TYPE_DOWNLOAD)
                 {
-                    DestorySplash();
+                    DestroySplash();
                 }
             }
 
             public void OnAdShow(int type) { }
             public void OnAdSkip()
             {
-                DestorySplash();
+                DestroySplash();
             }
 
             public void OnAdTimeOver()
             {
-                DestorySplash();
+                DestroySplash();
             }
 
             public void OnAdClose()
             {
-                DestorySplash();
+                DestroySplash();
             }
         }
     }
@@ -190,13 +188,13 @@ public class Ad : MonoBehaviour
         }
     }
 
-    private static void callbackmethod(bool success, string message)
+    private static void OnSdkInitialized(bool success, string message)
     {
     }
 
     private void Awake()
     {
-        Pangle.InitializeSDK(callbackmethod, new FenvaDex.Union.CustomConfiguration
+        Pangle.InitializeSDK(OnSdkInitialized, new CustomConfiguration
         {
             CanUseWifiState = false,
             MacAddress = "fake mac address"
@@ -211,7 +209,7 @@ public class Ad : MonoBehaviour
     public void LoadSplashAd()
     {
         string codeId = "YOUR_SPLASH_AD_CODE_ID";
-        FenvaDex.Union.AdSlot adSlot = new FenvaDex.Union.AdSlot.Builder().
+        AdSlot adSlot = new AdSlot.Builder().
             SetCodeId(codeId).
             SetImageAcceptedSize(1080, 1920).
             SetSplashButtonType(SplashButtonType.FullScreen).
@@ -239,7 +237,7 @@ public class Ad : MonoBehaviour
             fullScreenVideoAd = null;
         }
         string codeId = "YOUR_FULL_SCREEN_VIDEO_AD_CODE_ID";
-        FenvaDex.Union.AdSlot adSlot = new FenvaDex.Union.AdSlot.Builder().
+        AdSlot adSlot = new AdSlot.Builder().
             SetCodeId(codeId).
             SetSupportDeepLink(true).
             SetImageAcceptedSize(1080, 1920).
@@ -266,7 +264,7 @@ public class Ad : MonoBehaviour
             fullScreenVideoAd.SetDownloadListener(new AppDownloadListener(this.ad));
             ad.fullScreenVideoAd = fullScreenVideoAd;
         }
-        public void OnExpressFullScreenVideoAdLoad(FenvaDex.Union.ExpressFullScreenVideoAd ad) { }
+        public void OnExpressFullScreenVideoAdLoad(ExpressFullScreenVideoAd ad) { }
         public void OnFullScreenVideoCached() { }
         public void OnFullScreenVideoCached(FullScreenVideoAd fullScreenVideoAd)
         {
