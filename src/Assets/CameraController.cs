@@ -25,7 +25,7 @@ public class CameraController : MonoBehaviour {
     void Update() {
         if (Input.touchCount == 1) {
             Touch touch = Input.GetTouch(0);
-            Ray ray = Camera.main.ScreenPointToRay(Input.GetTouch(0).position);
+            Ray ray = Camera.main.ScreenPointToRay(touch.position);
             // 按下时没有点中物体才转动视角
             if (TouchPhase.Began == touch.phase)
                 isRotate = !Physics.Raycast(ray);
@@ -33,7 +33,7 @@ public class CameraController : MonoBehaviour {
                 float dx = touch.deltaPosition.x;
                 float dy = touch.deltaPosition.y;
                 float angleHor = dx * rotateSpeedHor;
-                float angleVer = Mathf.Clamp(rotateAngleVer + -dy * rotateSpeedVer, minRotateAngleVer, maxRotateAngleVer) - rotateAngleVer;
+                float angleVer = Mathf.Clamp(rotateAngleVer - dy * rotateSpeedVer, minRotateAngleVer, maxRotateAngleVer) - rotateAngleVer;
                 transform.RotateAround(focus, Vector3.up, angleHor);
                 transform.RotateAround(focus, transform.right, angleVer);
                 rotateAngleVer += angleVer;
