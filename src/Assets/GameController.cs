@@ -96,8 +96,8 @@ public class GameController : MonoBehaviour {
         foreach (Block block in Block.blocks) {
             block.isMoving = false;
             block.isHidden = false;
-            block.position = new Vector3Int(block.initPosition.x, block.initPosition.y, block.initPosition.z);
-            block.transform.position = new Vector3Int(block.initPosition.x, block.initPosition.y, block.initPosition.z);
+            block.position = block.initPosition;
+            block.transform.position = block.initPosition;
             if (null != block.initSpaces)
                 block.spaces = new HashSet<Vector3Int>(block.initSpaces);
             block.gameObject.SetActive(true);
