@@ -791,9 +791,9 @@ public class BlockGenerator : MonoBehaviour
             }
         }
 
-        Vector3Int space2 = currentP + RandomDir(block);
-        while (!MathUtil.CheckRangeIncludeBoundary(space2, randomRangeMin2[blockIndex], randomRangeMax2[blockIndex]) ||
-            !SpaceIsEmpty(space2))
+        Vector3Int newSpace = currentP + RandomDir(block);
+        while (!MathUtil.CheckRangeIncludeBoundary(newSpace, randomRangeMin2[blockIndex], randomRangeMax2[blockIndex]) ||
+            !SpaceIsEmpty(newSpace))
         {
             switch (RandomUtil.RandomInt(6))
             {
@@ -829,11 +829,11 @@ public class BlockGenerator : MonoBehaviour
                     break;
                 }
             }
-            space2 = currentP + RandomDir(block);
+            newSpace = currentP + RandomDir(block);
         }
-        block.spaces.Add(space2);
+        block.spaces.Add(newSpace);
         blockAdd = block;
-        spaceAdd = space2;
+        spaceAdd = newSpace;
 
     }
 
